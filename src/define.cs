@@ -32,6 +32,9 @@ namespace AutoKittingToolSM4
 
         public const string LOG_FILE_NAME = "log.txt";      /* ログファイル名 */
         public const string POWER_CHECK_NAME = "power.txt"; /* 電源チェックファイル名 */
+        public const string INIT_FILE_NAME = "init.txt";    /* 初期化ファイル名 */
+        public const string MEMORY_SETTING_FILE_NAME = "memsw.dat"; /* メモリスイッチ設定ファイル名(デフォルト) */
+        public const string WIFI_SETTING_FILE_NAME = "wifi.txt";    /* WiFi設定ファイル名(デフォルト) */
         /* dataf0 index */
         public const int pos_IP = ( 1 );
         public const int pos_SUBNET = ( 2 );

@@ -17,6 +17,7 @@ namespace AutoKittingToolSM4
         public static int battery_capacity = 0;
         public static string[] wifi_setting_str = new string[20];
         public static string[] wifi_log_str = new string[20];
+        public static byte[] memory_setting = new byte[define.MEMORY_SETTING_FILE_LENGTH];   /* 書き込むメモリスイッチ設定 */
 
         public static string FilterAllFileString;
 
