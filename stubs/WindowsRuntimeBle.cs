@@ -106,9 +106,9 @@ namespace Windows.Devices.Bluetooth
 
 namespace Windows.Devices.Bluetooth.Advertisement
 {
-    public enum BluetoothLEScanningMode { Passive, Active }
+    public enum BluetoothLEScanningMode { Active }
 
-    public enum BluetoothLEAdvertisementWatcherStatus { Created, Started, Stopping, Stopped, Aborted }
+    public enum BluetoothLEAdvertisementWatcherStatus { Created, Started, Stopped }
 
     public class BluetoothLEAdvertisement
     {
@@ -162,11 +162,11 @@ namespace Windows.Devices.Bluetooth.Advertisement
 
 namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 {
-    public enum GattCommunicationStatus { Success, Unreachable }
+    public enum GattCommunicationStatus { Success }
 
-    public enum GattClientCharacteristicConfigurationDescriptorValue { None, Notify, Indicate }
+    public enum GattClientCharacteristicConfigurationDescriptorValue { Notify }
 
-    public enum GattWriteOption { WriteWithResponse, WriteWithoutResponse }
+    public enum GattWriteOption { WriteWithoutResponse }
 
     public class GattDeviceServicesResult
     {
