@@ -25,9 +25,6 @@ namespace AutoKittingToolSM4
         private static readonly byte[] SWITCH_NUMBER = { 0x00, 0x08, 0x0C, 0x0B, 0x0E, 0x0F, 0x10 };
         private static readonly int[] SWITCH_OFFSET = { 0, 6, 7, 8, 10, 11, 12 };
         private static readonly int[] SWITCH_LENGTH = { 6, 1, 1, 2, 1, 1, 1 };
-        private static readonly byte[] BATTERY_READ = { 0x1d, 0x52, 0x02 };
-        private static readonly byte[] WIFI_READ = { 0x1b, 0x73, 0x57 };
-        private static readonly byte[] WIFI_WRITE = { 0x1b, 0x79, 0x57, 0x49, 0x46, 0x49, 0x3a };
 
         private static string printers_text;
         private static List<StandInPrinter> printers = new List<StandInPrinter>();
@@ -128,24 +125,24 @@ namespace AutoKittingToolSM4
                 Array.Copy(b, 3, Memory, SWITCH_OFFSET[i], SWITCH_LENGTH[i]);
                 return 3 + SWITCH_LENGTH[i];
             }
-            if (Starts(b, BATTERY_READ))
+            if (Starts(b, global.PRINTER_BATTERY_CAPACITY))
             {
                 Answer(UUID_PRINTER_READ, new byte[] { (byte)(0x30 + battery) });
-                return BATTERY_READ.Length;
+                return global.PRINTER_BATTERY_CAPACITY.Length;
             }
-            if (Starts(b, WIFI_READ))
+            if (Starts(b, global.wifi_read_cmd))
             {
                 Answer(UUID_PRINTER_READ, Encoding.ASCII.GetBytes(Wifi + "\0"));
-                return WIFI_READ.Length;
+                return global.wifi_read_cmd.Length;
             }
-            if (Starts(b, WIFI_WRITE))
+            if (Starts(b, global.wifi_write_cmd))
             {
-                int end = Array.IndexOf(b, (byte)0x00, WIFI_WRITE.Length);
+                int end = Array.IndexOf(b, (byte)0x00, global.wifi_write_cmd.Length);
                 if (end < 0)
                 {
                     return 0;
                 }
-                Wifi = Encoding.ASCII.GetString(b, WIFI_WRITE.Length, end - WIFI_WRITE.Length);
+                Wifi = Encoding.ASCII.GetString(b, global.wifi_write_cmd.Length, end - global.wifi_write_cmd.Length);
                 return end + 1;
             }
             /* 初期化コマンドなど、答えのないものは読み捨て */

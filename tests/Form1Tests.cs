@@ -48,7 +48,7 @@ namespace AutoKittingToolSM4
 
         public void Dispose()
         {
-            form.Dispose();
+            form?.Dispose();
         }
 
         [Fact]
