@@ -170,7 +170,8 @@ namespace AutoKittingToolSM4
 
                     if (device != null)
                     {
-                        if (device.Name == DeviceName)
+                        /* 同じプリンタのアドバタイズが続けて届いても、接続するのは最初の 1 件だけ */
+                        if (device.Name == DeviceName && Interlocked.CompareExchange(ref connect_device, device, null) == null)
                         {
                             try
                             {
@@ -341,7 +342,7 @@ namespace AutoKittingToolSM4
             return true;
         }
 
-        public async void send_data_byte_printer(byte[] data)
+        public void send_data_byte_printer(byte[] data)
         {
             try
             {
@@ -352,8 +353,9 @@ namespace AutoKittingToolSM4
                     {
                         if (CharPrinterWrite.Characteristics.Count > 0)
                         {
-                            await CharPrinterWrite.Characteristics[0].WriteValueAsync
-                                (data.AsBuffer(), GattWriteOption.WriteWithoutResponse);
+                            /* 書き込みが終わるまで待ち、チャンクを順に送る */
+                            CharPrinterWrite.Characteristics[0].WriteValueAsync
+                                (data.AsBuffer(), GattWriteOption.WriteWithoutResponse).GetAwaiter().GetResult();
                         }
                         else
                         {
@@ -374,7 +376,7 @@ namespace AutoKittingToolSM4
             return;
         }
 
-        public async void send_data_byte_power(byte[] data)
+        public void send_data_byte_power(byte[] data)
         {
             try
             {
@@ -385,8 +387,9 @@ namespace AutoKittingToolSM4
                     {
                         if (CharPowerWrite.Characteristics.Count > 0)
                         {
-                            await CharPowerWrite.Characteristics[0].WriteValueAsync
-                                (data.AsBuffer(), GattWriteOption.WriteWithoutResponse);
+                            /* 書き込みが終わるまで待ち、チャンクを順に送る */
+                            CharPowerWrite.Characteristics[0].WriteValueAsync
+                                (data.AsBuffer(), GattWriteOption.WriteWithoutResponse).GetAwaiter().GetResult();
                         }
                         else
                         {
@@ -602,7 +605,15 @@ namespace AutoKittingToolSM4
                     {
                         data[retry_count] = read_buffer_printer[retry_count];
                     }
-                    read_count_printer -= get_length;
+                    lock (read_buffer_printer)
+                    {
+                        /* 読み残しを先頭へ詰める */
+                        for (retry_count = get_length; retry_count < read_count_printer; retry_count++)
+                        {
+                            read_buffer_printer[retry_count - get_length] = read_buffer_printer[retry_count];
+                        }
+                        read_count_printer -= get_length;
+                    }
                 }
             }
 
@@ -632,12 +643,20 @@ namespace AutoKittingToolSM4
                     {
                         get_length = read_count_printer;
                     }
-                    rc = read_count_printer;
+                    rc = get_length;
                     for (retry_count = 0; retry_count < get_length; retry_count++)
                     {
                         data[off + retry_count] = read_buffer_printer[retry_count];
                     }
-                    read_count_printer -= get_length;
+                    lock (read_buffer_printer)
+                    {
+                        /* 読み残しを先頭へ詰める */
+                        for (retry_count = get_length; retry_count < read_count_printer; retry_count++)
+                        {
+                            read_buffer_printer[retry_count - get_length] = read_buffer_printer[retry_count];
+                        }
+                        read_count_printer -= get_length;
+                    }
                 }
             }
 
@@ -659,7 +678,7 @@ namespace AutoKittingToolSM4
                     data[0] = event_power_port;
                     return 1;
                 }
-                else
+                else if (PowerReadResult != null)
                 {
                     System.Threading.Thread.Sleep(BLE_DELAY);
 
@@ -689,7 +708,7 @@ namespace AutoKittingToolSM4
                     data[offset] = event_power_port;
                     return 1;
                 }
-                else
+                else if (PowerReadResult != null)
                 {
                     System.Threading.Thread.Sleep(BLE_DELAY);
 
@@ -726,13 +745,16 @@ namespace AutoKittingToolSM4
             byte[] data = new byte[eventArgs.CharacteristicValue.Length];
             DataReader.FromBuffer(eventArgs.CharacteristicValue).ReadBytes(data);
 
-            for (retry_count = 0; retry_count < data.Length; retry_count++)
+            lock (read_buffer_printer)
             {
-                read_buffer_printer[read_count_printer] = data[retry_count];
-                read_count_printer++;
-                if(read_count_printer >= read_buffer_printer.Length)
+                for (retry_count = 0; retry_count < data.Length; retry_count++)
                 {
-                    read_count_printer = 0;
+                    read_buffer_printer[read_count_printer] = data[retry_count];
+                    read_count_printer++;
+                    if(read_count_printer >= read_buffer_printer.Length)
+                    {
+                        read_count_printer = 0;
+                    }
                 }
             }
 

@@ -203,9 +203,9 @@ namespace AutoKittingToolSM4
                     FileData.PowerCheckOut(define.POWER_CHECK_NAME, name, 2);
                     continue;
                 }
+                /* 電源の状態が読めなければ接続エラー */
                 byte[] data = new byte[1];
-                ble.read_power(ref data);
-                FileData.PowerCheckOut(define.POWER_CHECK_NAME, name, (data[0] == 0x31) ? 1 : 0);
+                FileData.PowerCheckOut(define.POWER_CHECK_NAME, name, (ble.read_power(ref data) == 0) ? 2 : (data[0] == 0x31) ? 1 : 0);
                 ble.close();
             }
             button1.Text = global.BUTTON1_START;

@@ -153,6 +153,27 @@ namespace AutoKittingToolSM4
             Assert.False(StandInPrinter.InRange()[0].Power);
         }
 
+        /* 応答をバッファより小さく分けて読むと、続きが順に読める */
+        [Fact]
+        public void Kitting_AnswerReadInPiecesComesInOrder()
+        {
+            Folder(define.PRINTER_SM4_21, 1, 1, 0, "SM4-21_0001 1 0\n");
+            BlePrintModule ble = new BlePrintModule();
+            ble.open("SM4-21_0001", 300);
+            for (int i = 0; i < 30 && !ble.check(); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            ble.write_printer(global.wifi_read_cmd);
+            byte[] head = new byte[8];
+            byte[] rest = new byte[12];
+
+            Assert.Equal(8, ble.read_printer(ref head));
+            Assert.Equal(8, ble.read_printer(ref rest, 2, 8));
+            Assert.Equal("C0A80A0A", System.Text.Encoding.ASCII.GetString(head));
+            Assert.Equal(",FFFFFF0", System.Text.Encoding.ASCII.GetString(rest, 2, 8));
+        }
+
         [Fact]
         public void PowerCheck_WritesOnOffAndConnectErrorInSerialOrder()
         {
