@@ -580,7 +580,7 @@ namespace AutoKittingToolSM4
 
         public int read_printer(ref byte[] data)
         {
-            int retry_count;
+            int j;
             int rc = 0;
 
             DebugData.DebugOut(0, "Read_printer1 start");
@@ -601,16 +601,16 @@ namespace AutoKittingToolSM4
                         get_length = read_count_printer;
                     }
                     rc = get_length;
-                    for(retry_count = 0; retry_count < get_length; retry_count++)
+                    for(j = 0; j < get_length; j++)
                     {
-                        data[retry_count] = read_buffer_printer[retry_count];
+                        data[j] = read_buffer_printer[j];
                     }
                     lock (read_buffer_printer)
                     {
                         /* 読み残しを先頭へ詰める */
-                        for (retry_count = get_length; retry_count < read_count_printer; retry_count++)
+                        for (j = get_length; j < read_count_printer; j++)
                         {
-                            read_buffer_printer[retry_count - get_length] = read_buffer_printer[retry_count];
+                            read_buffer_printer[j - get_length] = read_buffer_printer[j];
                         }
                         read_count_printer -= get_length;
                     }
@@ -624,7 +624,7 @@ namespace AutoKittingToolSM4
 
         public int read_printer(ref byte[] data, int off, int length)
         {
-            int retry_count;
+            int j;
             int rc = 0;
 
             DebugData.DebugOut(0, "Read_printer2 start");
@@ -644,16 +644,16 @@ namespace AutoKittingToolSM4
                         get_length = read_count_printer;
                     }
                     rc = get_length;
-                    for (retry_count = 0; retry_count < get_length; retry_count++)
+                    for (j = 0; j < get_length; j++)
                     {
-                        data[off + retry_count] = read_buffer_printer[retry_count];
+                        data[off + j] = read_buffer_printer[j];
                     }
                     lock (read_buffer_printer)
                     {
                         /* 読み残しを先頭へ詰める */
-                        for (retry_count = get_length; retry_count < read_count_printer; retry_count++)
+                        for (j = get_length; j < read_count_printer; j++)
                         {
-                            read_buffer_printer[retry_count - get_length] = read_buffer_printer[retry_count];
+                            read_buffer_printer[j - get_length] = read_buffer_printer[j];
                         }
                         read_count_printer -= get_length;
                     }
@@ -697,7 +697,7 @@ namespace AutoKittingToolSM4
 
         public int read_power(ref byte[] data, int offset, int length)
         {
-            int retry_count;
+            int j;
             int rc = 0;
 
             DebugData.DebugOut(0, "Read_power2 start");
@@ -725,9 +725,9 @@ namespace AutoKittingToolSM4
                     {
                         get_length = rc;
                     }
-                    for (retry_count = 0; retry_count < get_length; retry_count++)
+                    for (j = 0; j < get_length; j++)
                     {
-                        data[offset + retry_count] = tmp_data[retry_count];
+                        data[offset + j] = tmp_data[j];
                     }
                 }
             }
@@ -739,7 +739,7 @@ namespace AutoKittingToolSM4
 
         public void Changed_data_printer(GattCharacteristic sender, GattValueChangedEventArgs eventArgs)
         {
-            int retry_count;
+            int j;
             DebugData.DebugOut(0, "Changed_data_printer start");
 
             byte[] data = new byte[eventArgs.CharacteristicValue.Length];
@@ -747,9 +747,9 @@ namespace AutoKittingToolSM4
 
             lock (read_buffer_printer)
             {
-                for (retry_count = 0; retry_count < data.Length; retry_count++)
+                for (j = 0; j < data.Length; j++)
                 {
-                    read_buffer_printer[read_count_printer] = data[retry_count];
+                    read_buffer_printer[read_count_printer] = data[j];
                     read_count_printer++;
                     if(read_count_printer >= read_buffer_printer.Length)
                     {
