@@ -459,7 +459,7 @@ namespace AutoKittingToolSM4
                 byte[] tmp_data = new byte[length];
                 for (int j = 0; j < length; j++)
                 {
-                    tmp_data[j] = (byte)data[off + j];
+                    tmp_data[j] = data[off + j];
                 }
 
                 int data_count = 0;
@@ -542,7 +542,7 @@ namespace AutoKittingToolSM4
                 byte[] tmp_data = new byte[length];
                 for (int j = 0; j < length; j++)
                 {
-                    tmp_data[j] = (byte)data[off + j];
+                    tmp_data[j] = data[off + j];
                 }
 
                 int data_count = 0;
