@@ -563,7 +563,7 @@ namespace AutoKittingToolSM4
                         str = global.wifi_log_str[define.pos_DIRECT_IP];
                         if (str == null)
                         {
-                            str = "C0A87B7B";
+                            str = global.DEFAULT_DIRECT_IP;
                         }
                         buff = str.Substring(0, 2);
                         get_str = Convert.ToInt32(buff, 16).ToString();
@@ -578,7 +578,7 @@ namespace AutoKittingToolSM4
                         str = global.wifi_log_str[define.pos_DIRECT_PORT];
                         if (str == null)
                         {
-                            str = "238C";
+                            str = global.DEFAULT_DIRECT_PORT;
                         }
                         get_str = Convert.ToInt32(str, 16).ToString();
                         sw.WriteLine("WLAN DIRECT PORT  = " + get_str);
