@@ -24,7 +24,7 @@ namespace AutoKittingToolSM4
         /* メモリスイッチ番号 n と、13バイトのメモリイメージ内の位置と長さ */
         private static readonly byte[] SWITCH_NUMBER = { 0x00, 0x08, 0x0C, 0x0B, 0x0E, 0x0F, 0x10 };
         private static readonly int[] SWITCH_OFFSET = { 0, 6, 7, 8, 10, 11, 12 };
-        private static readonly int[] SWITCH_LENGTH = { 6, 1, 1, 2, 1, 1, 1 };
+        private static readonly int[] SWITCH_LENGTH = { define.MEMSW_DATA_LENGTH, 1, 1, 2, 1, 1, 1 };
 
         private static string printers_text;
         private static List<StandInPrinter> printers = new List<StandInPrinter>();
@@ -32,7 +32,7 @@ namespace AutoKittingToolSM4
         public string Name;
         public bool Power;
         private int battery;
-        public byte[] Memory = new byte[13];
+        public byte[] Memory = new byte[define.MEMORY_SETTING_FILE_LENGTH];
         public string Wifi = "C0A80A0A,FFFFFF00,C0A80A01,S,2391,0,0B,1,STANDIN,1,3,,standin-pass,C0A80B0B,2392,STANDIN-DIRECT,direct-pass";
         private List<byte> received = new List<byte>();
         private Dictionary<Guid, GattCharacteristic> notify = new Dictionary<Guid, GattCharacteristic>();
