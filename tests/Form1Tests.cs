@@ -54,7 +54,7 @@ namespace AutoKittingToolSM4
         [Fact]
         public void Start_ShowsItsTextsInEnglishAndInJapanese()
         {
-            Folder(0, 1, 1, 0, "");
+            Folder(define.PRINTER_SM4_21, 1, 1, 0, "");
             Open("en-US");
             Assert.Contains(define.VERSION, form.Text);
             Assert.Equal("KITTING START", Button("button7").Text);
